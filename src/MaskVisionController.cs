@@ -101,6 +101,7 @@ public class MaskVisionController : MonoBehaviour
         // Hidden objects switch before event listeners run, so listeners see them already updated.
         NotifyHiddenObjects(active);
         OnMaskStateChanged?.Invoke(active);
+        Jam2026.Core.Management.EventBus.TriggerMaskToggle(active);
 
         Debug.Log($"[MaskVision] Máscara {(active ? "ACTIVADA" : "DESACTIVADA")}");
     }

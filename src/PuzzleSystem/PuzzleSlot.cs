@@ -23,6 +23,8 @@ namespace PuzzleSystem
             if (slotRenderer == null) 
             slotRenderer = GetComponent<Renderer>();
 
+            snapCollider = GetComponent<Collider>();
+
             // The renderer serves only as the hover highlight, so it starts hidden.
             if (slotRenderer != null) 
             slotRenderer.enabled = false;

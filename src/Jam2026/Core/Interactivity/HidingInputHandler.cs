@@ -27,7 +27,7 @@ namespace Jam2026.Core.Interactivity
         {
             if (_playerController == null) return;
 
-            if (Input.GetKeyDown(interactKey))
+            if (UnityEngine.Input.GetKeyDown(interactKey))
             {
                 // Exit needs no raycast, so the player can leave even while looking away from the
                 // spot.

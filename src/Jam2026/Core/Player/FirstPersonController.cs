@@ -89,6 +89,9 @@ namespace Jam2026.Core.Player
         {
             HandleHidingState();
 
+            // Menus that stop the player turn input off; look and movement wait until it is back.
+            if (!_isInputActive) return;
+
             if (_isHiding)
             {
                 HandleLook();

@@ -4,6 +4,7 @@ using UnityEngine.SceneManagement;
 using Jam2026.Core; 
 using Jam2026.Core.ServiceLocation; 
 using Jam2026.Core.VisualEffects;
+using Jam2026.Core.Management;
 
 
 namespace Jam2026.Core.UI
@@ -40,6 +41,12 @@ namespace Jam2026.Core.UI
         {
             // The HUD does not stop the player, unlike menus that keep the default.
             _stopsPlayer = false;
+            EventBus.OnMaskToggle += SetMaskState;
+        }
+
+        private void OnDestroy()
+        {
+            EventBus.OnMaskToggle -= SetMaskState;
         }
 
         void Start()

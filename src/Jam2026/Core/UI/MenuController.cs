@@ -38,9 +38,9 @@ namespace Jam2026.Core.UI
         private void Update()
         {
             // ESC Handling globally
-            if (Input.GetKeyDown(KeyCode.Escape))
+            if (UnityEngine.Input.GetKeyDown(KeyCode.Escape))
             {
-                var pauseMenu = FindFirstObjectByType<PauseMenu>();
+                var pauseMenu = FindFirstObjectByType<PauseMenu>(FindObjectsInactive.Include);
                 if (pauseMenu != null && !pauseMenu.gameObject.activeSelf)
                 {
                     // Routes through the registered service, not this instance; if another

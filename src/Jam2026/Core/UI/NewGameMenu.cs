@@ -101,7 +101,7 @@ namespace Jam2026.Core.UI
 
 		private void HandleWebcamZoom()
 		{
-			float scrollDelta = Input.mouseScrollDelta.y;
+			float scrollDelta = UnityEngine.Input.mouseScrollDelta.y;
 
 			if (Mathf.Abs(scrollDelta) > 0.01f)
 			{
