@@ -97,11 +97,14 @@ public static class Commands
 
     static GameObject Find(List<string> w, int i) => GameObject.Find(Word(w, i)) ?? throw new ArgumentException($"no object: {w[i]}");
 
+    /// <summary>KEY may join keys with '+' (LeftShift+W): they go down together.</summary>
     static void Key(List<string> w, int i, bool press)
     {
-        var key = Word(w, i);
-        if (!Input.IsKeyName(key)) throw new ArgumentException($"unknown key: {key}");
-        if (press) Host.Press(key); else Host.Hold(key);
+        var keys = Word(w, i).Split('+');
+        foreach (var key in keys)
+            if (!Input.IsKeyName(key)) throw new ArgumentException($"unknown key: {key}");
+        foreach (var key in keys)
+            if (press) Host.Press(key); else Host.Hold(key);
         Host.Step();
     }
 

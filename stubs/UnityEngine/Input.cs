@@ -190,7 +190,12 @@ namespace UnityEngine.InputSystem
         {
             if (!enabled) return default;
             float Part(string p) => bindings.Any(b => b.part == p && b.control.isPressed) ? 1f : 0f;
-            if (typeof(T) == typeof(Vector2)) return (T)(object)new Vector2(Part("right") - Part("left"), Part("up") - Part("down"));
+            if (typeof(T) == typeof(Vector2))
+            {
+                // A 2D vector composite normalizes by default (DigitalNormalized): diagonals have length 1.
+                var v = new Vector2(Part("right") - Part("left"), Part("up") - Part("down"));
+                return (T)(object)(v.magnitude > 0 ? v * (1f / v.magnitude) : v);
+            }
             return (T)(object)(bindings.Any(b => b.control.isPressed) ? 1f : 0f);
         }
 
