@@ -117,10 +117,11 @@ public static class Commands
         {
             MethodInfo m = null;
             for (var t = target.GetType(); t != null && m == null; t = t.BaseType)
-                m = t.GetMethods(Any | BindingFlags.DeclaredOnly).FirstOrDefault(x => x.Name == method && x.GetParameters().Length == argc);
+                m = t.GetMethods(Any | BindingFlags.DeclaredOnly).Where(x => x.Name == method && x.GetParameters().Length >= argc && x.GetParameters().Skip(argc).All(p => p.IsOptional))
+                    .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
             if (m == null) continue;
             found = true;
-            var args = argc == 0 ? null : new[] { Parse(arg, m.GetParameters()[0].ParameterType) };
+            var args = m.GetParameters().Select((p, i) => i < argc ? Parse(arg, p.ParameterType) : p.DefaultValue).ToArray();
             try
             {
                 var result = m.Invoke(target, args);

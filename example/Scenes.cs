@@ -43,7 +43,10 @@ public static partial class Scenes
     // --- Placeholder assets and object helpers ---
 
     static Material Mat(string name, Color color) => new Material(Shader.Find("Standard")) { name = name, color = color };
-    static AudioClip Clip(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
+    // Clips are project assets: every scene load gets the same one for a name.
+    static readonly Dictionary<string, AudioClip> clips = new Dictionary<string, AudioClip>();
+    static AudioClip Clip(string name) =>
+        clips.TryGetValue(name, out var clip) ? clip : clips[name] = AudioClip.Create(name, 44100, 1, 44100, false);
 
     static Sprite Icon(string name) => Sprite.Create(new Texture2D(1, 1) { name = name }, new Rect(0, 0, 1, 1), Vector2.zero);
 
