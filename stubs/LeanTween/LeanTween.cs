@@ -56,7 +56,7 @@ public class LTDescr
             case LeanTweenType.easeInOutSine: return -(MathF.Cos(MathF.PI * t) - 1) / 2;
             case LeanTweenType.easeInBack: return (back + 1) * t * t * t - back * t * t;
             case LeanTweenType.easeOutBack: return 1 + (back + 1) * MathF.Pow(t - 1, 3) + back * MathF.Pow(t - 1, 2);
-            // Swings out to the full value, back past the start, and settles where it began.
+            // Swings out, back past the start, and settles where it began.
             case LeanTweenType.punch: return MathF.Sin(t * MathF.PI * 2.5f) * (1 - t);
             default: return t;
         }

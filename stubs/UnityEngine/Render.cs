@@ -196,6 +196,7 @@ namespace UnityEngine
             width = png.Width;
             height = png.Height;
             frame = Texture2D.ReadPixels(png);
+            name = "Webcam";
             isPlaying = true;
         }
 
