@@ -208,7 +208,7 @@ public static partial class Scenes
 
     static T Slot<T>(string name, Vector3 position) where T : PuzzleSlot
     {
-        var slot = Box(name, position, new Vector3(0.5f, 0.5f, 0.5f), SlotLayer, Color.cyan, true).AddComponent<T>();
+        var slot = Box(name, position, new Vector3(0.5f, 0.5f, 0.5f), SlotLayer, Color.white, true).AddComponent<T>();
         return slot;
     }
 
