@@ -143,7 +143,7 @@ public static class Commands
     {
         null => "null",
         UnityEngine.Object o when !o => "null",
-        Texture tex => $"{tex.name} ({tex.width}x{tex.height})",
+        Texture tex => $"{(tex.name == "" ? tex.GetType().Name : tex.name)} ({tex.width}x{tex.height})",
         UnityEngine.Object o => o.name,
         string s => s,
         _ when value.GetType().IsPrimitive || value.GetType().IsEnum || value.GetType().Namespace == "UnityEngine" => Format(value),

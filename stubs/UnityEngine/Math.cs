@@ -23,7 +23,6 @@ namespace UnityEngine
     {
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) : this(x, y, 0) { }
 
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
@@ -190,7 +189,6 @@ namespace UnityEngine
         public static float Sin(float v) => MathF.Sin(v);
         public static float Cos(float v) => MathF.Cos(v);
         public static float Tan(float v) => MathF.Tan(v);
-        public static float Sqrt(float v) => MathF.Sqrt(v);
         public static float Log10(float v) => MathF.Log10(v);
         public static int FloorToInt(float v) => (int)MathF.Floor(v);
     }
@@ -199,7 +197,7 @@ namespace UnityEngine
     {
         internal static System.Random rng = new System.Random(Host.Seed);
 
-        public static float value => (float)rng.NextDouble();
+        static float value => (float)rng.NextDouble();
 
         public static Vector2 insideUnitCircle
         {

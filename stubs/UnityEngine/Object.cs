@@ -186,11 +186,6 @@ namespace UnityEngine
         {
             if (routine != null) routine.done = true;
         }
-
-        public void StopAllCoroutines()
-        {
-            foreach (var co in Host.coroutines) if (co.owner == this) co.done = true;
-        }
     }
 
     public sealed class Coroutine

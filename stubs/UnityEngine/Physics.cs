@@ -239,7 +239,6 @@ namespace UnityEngine.AI
         public float stoppingDistance { get; set; }
         public Vector3 destination { get; private set; }
         public bool pathPending => false;
-        public bool hasPath => _hasDestination && remainingDistance > 0;
         public float remainingDistance => _hasDestination ? Vector3.Distance(transform.position, destination) : 0f;
 
         public bool SetDestination(Vector3 target)

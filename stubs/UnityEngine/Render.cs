@@ -11,7 +11,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float nearClipPlane { get; set; } = 0.3f;
-        public float fieldOfView { get; set; } = 60f;
+        public float fieldOfView => 60f;
 
         public static Camera main => Host.components.OfType<Camera>()
             .FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
@@ -59,7 +59,6 @@ namespace UnityEngine
         public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.black;
         public void SetColor(string name, Color value) => colors[name] = value;
         public void EnableKeyword(string keyword) => keywords.Add(keyword);
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
     }
 
     public class Renderer : Component
