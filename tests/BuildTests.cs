@@ -21,6 +21,12 @@ public class BuildTests : SceneTest
         ServiceLocator.Unregister(second);
         Assert.Null(ServiceLocator.Get<Service>());
         Assert.Contains("Error: Service Service not found in ServiceLocator.", Log);
+
+        // The key is the type asked for at registration, not the object's own type.
+        ServiceLocator.Register<IGameService>(first);
+        Assert.Null(ServiceLocator.Get<Service>());
+        Assert.Same(first, ServiceLocator.Get<IGameService>());
+        ServiceLocator.Unregister<IGameService>(first);
     }
 
     [Fact]
@@ -87,5 +93,14 @@ public class BuildTests : SceneTest
         MaskVisionController.Instance.SetMaskActive(true);
         Assert.Empty(Field<List<HiddenObject>>(MaskVisionController.Instance, "registeredHiddenObjects"));
         Assert.DoesNotContain("Exception", Log);
+
+        // One that appears while the mask is on starts shown.
+        var late = new GameObject("Late");
+        var renderer = late.AddComponent<MeshRenderer>();
+        late.AddComponent<HiddenObject>();
+        Host.Step();
+        Assert.True(renderer.enabled);
+        MaskVisionController.Instance.SetMaskActive(false);
+        Assert.False(renderer.enabled);
     }
 }

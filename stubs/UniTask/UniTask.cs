@@ -89,7 +89,7 @@ namespace Cysharp.Threading.Tasks
 
         public Awaiter GetAwaiter() => new Awaiter(promise ?? CompletedTask.promise);
 
-        public void Forget() => GetAwaiter().promise.OnCompleted(promise.LogFault);
+        public void Forget() => promise?.OnCompleted(promise.LogFault);
 
         public static UniTask Delay(TimeSpan delayTimeSpan, bool ignoreTimeScale = false, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
         {
