@@ -6,8 +6,7 @@ using UnityEngine;
 
 public enum LeanTweenType
 {
-    notUsed, linear, easeOutQuad, easeInQuad, easeInOutQuad, easeInCubic, easeOutCubic, easeInOutCubic,
-    easeInSine, easeOutSine, easeInOutSine, easeInBack, easeOutBack, punch
+    linear, easeOutQuad, easeInQuad, easeInOutCubic, easeInSine, easeOutBack, punch
 }
 
 public class LTDescr
@@ -47,14 +46,8 @@ public class LTDescr
         {
             case LeanTweenType.easeInQuad: return t * t;
             case LeanTweenType.easeOutQuad: return 1 - (1 - t) * (1 - t);
-            case LeanTweenType.easeInOutQuad: return t < 0.5f ? 2 * t * t : 1 - MathF.Pow(-2 * t + 2, 2) / 2;
-            case LeanTweenType.easeInCubic: return t * t * t;
-            case LeanTweenType.easeOutCubic: return 1 - MathF.Pow(1 - t, 3);
             case LeanTweenType.easeInOutCubic: return t < 0.5f ? 4 * t * t * t : 1 - MathF.Pow(-2 * t + 2, 3) / 2;
             case LeanTweenType.easeInSine: return 1 - MathF.Cos(t * MathF.PI / 2);
-            case LeanTweenType.easeOutSine: return MathF.Sin(t * MathF.PI / 2);
-            case LeanTweenType.easeInOutSine: return -(MathF.Cos(MathF.PI * t) - 1) / 2;
-            case LeanTweenType.easeInBack: return (back + 1) * t * t * t - back * t * t;
             case LeanTweenType.easeOutBack: return 1 + (back + 1) * MathF.Pow(t - 1, 3) + back * MathF.Pow(t - 1, 2);
             // Swings out, back past the start, and settles where it began.
             case LeanTweenType.punch: return MathF.Sin(t * MathF.PI * 2.5f) * (1 - t);
