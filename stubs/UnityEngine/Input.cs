@@ -12,7 +12,7 @@ namespace UnityEngine
         None, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
         Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         Escape, Space, Return, Tab, Backspace, LeftShift, RightShift, LeftControl, RightControl,
-        UpArrow, DownArrow, LeftArrow, RightArrow, Mouse0, Mouse1
+        UpArrow, DownArrow, LeftArrow, RightArrow
     }
 
     public static class Input
@@ -115,7 +115,7 @@ namespace UnityEngine.InputSystem
         Keyboard()
         {
             foreach (KeyCode k in Enum.GetValues(typeof(KeyCode)))
-                if (!k.ToString().StartsWith("Mouse")) Control<KeyControl>(k.ToString(), k.ToString());
+                Control<KeyControl>(k.ToString(), k.ToString());
         }
 
         public KeyControl eKey => (KeyControl)this["E"];
@@ -128,7 +128,7 @@ namespace UnityEngine.InputSystem
 
         Gamepad()
         {
-            foreach (var n in new[] { "buttonSouth", "buttonNorth", "buttonEast", "buttonWest", "start", "select" })
+            foreach (var n in new[] { "buttonSouth", "buttonNorth", "start" })
                 Control<ButtonControl>(n, "Gamepad." + n);
         }
     }
@@ -136,7 +136,7 @@ namespace UnityEngine.InputSystem
     public class Mouse : InputDevice
     {
         public static Mouse current { get; } = new Mouse();
-        Mouse() { Control<ButtonControl>("leftButton", "Mouse0"); }
+        Mouse() { }
     }
 
     public class InputAction

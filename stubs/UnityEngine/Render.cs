@@ -101,8 +101,8 @@ namespace UnityEngine
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
 
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureFormat { RGBA32 = 4, RGB24 = 3 }
+    public enum FilterMode { Point, Bilinear }
+    public enum TextureFormat { RGBA32 = 4 }
 
     public class Texture : Object
     {

@@ -36,7 +36,7 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
     }
 
-    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Select = 9, Deselect = 10, Submit = 15, Cancel = 16 }
+    public enum EventTriggerType { PointerEnter, PointerClick = 4, Select = 9 }
 
     public class EventSystem : MonoBehaviour
     {
