@@ -14,7 +14,6 @@ public class MainMenuTests : SceneTest
 {
     static Vector2 Anchored(string name) => ((RectTransform)Find(name).transform).anchoredPosition;
     static Color LabelColor(string name) => Get<TextMeshProUGUI>(name + "Label").color;
-    static int Count(string text, string line) => text.Split('\n').Count(l => l.Trim() == line);
 
     [Fact]
     public void PanelsSlideInEvenWithTimeStoppedAndNewGameIsHighlighted()
@@ -42,7 +41,7 @@ public class MainMenuTests : SceneTest
         Run("hover Scores");
         Assert.Equal(Color.yellow, LabelColor("Scores"));
         Assert.Equal(Color.white, LabelColor("NewGame"));
-        Assert.Equal(1, Count(Log, "[Audio] SFX_Source: PlayOneShot Hover volume 1.00"));
+        Assert.Equal(1, Count("[Audio] SFX_Source: PlayOneShot Hover volume 1.00"));
     }
 
     [Fact]
@@ -210,7 +209,7 @@ public class MainMenuTests : SceneTest
     {
         Host.Load("MainMenu");
         Run("send Core LoadTextureFromDisk");
-        Assert.Equal(1, Count(Log, "null"));
+        Assert.Equal(1, Count("null"));
 
         var face = new Texture2D(4, 2);
         face.SetPixels(Enumerable.Range(0, 8).Select(i => new Color(i * 30 / 255f, 0, 1)).ToArray());

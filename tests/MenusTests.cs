@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Jam2026.Core.Audio;
 using Jam2026.Core.Persistence;
 using Jam2026.Core.ServiceLocation;
@@ -13,8 +12,6 @@ using Xunit;
 
 public class MenusTests : SceneTest
 {
-    int Count(string line) => Regex.Matches(Log, Regex.Escape(line)).Count;
-
     void LoadSchool()
     {
         Host.Load("School");

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Text.RegularExpressions;
 using Jam2026.Core;
 using Jam2026.Core.Interactivity;
 using Jam2026.Core.Interactivity.PuzzleSystem.Simon;
@@ -18,7 +17,6 @@ public class PuzzleTests : SceneTest
 
     static bool Outlined(string name) => Get<Renderer>(name).sharedMaterials.Any(m => m.shader.name.EndsWith("Outline"));
     static Color Emission(string tower) => Get<Renderer>(tower).sharedMaterials.Last().GetColor("_EmissionColor");
-    static int Count(string log, string text) => Regex.Matches(log, Regex.Escape(text)).Count;
     static int Solved() => Field<int>(GameManager.Instance, "winCondition");
 
     void School()
@@ -90,14 +88,14 @@ public class PuzzleTests : SceneTest
         Assert.DoesNotContain("completado", Log);
         Carry(8, 9);
         Run("send Statue CheckPuzzleStatus");
-        Assert.Equal(1, Count(Log, "Statue completado!"));
+        Assert.Equal(1, Count("Statue completado!"));
         Assert.Equal(1, Solved());
 
         Run("scene School", "send Enemy SetActive false");
         Carry(10, 8);
         Carry(8, 9);
         Assert.Contains("Repetida", Log);
-        Assert.Equal(1, Count(Log, "Statue completado!"));
+        Assert.Equal(1, Count("Statue completado!"));
         Assert.Equal(0, Solved());
     }
 
@@ -120,7 +118,7 @@ public class PuzzleTests : SceneTest
         School();
         var simon = Get<SimonPuzzleController>("Simon");
         Run("place Player 14 0 3.5 0", "wait 2", "key F");
-        Assert.Equal(1, Count(Log, "Simon Puzzle Started"));
+        Assert.Equal(1, Count("Simon Puzzle Started"));
 
         // Phase 1, speed 1: a second's pause, then tower 0 lit for half a second.
         Run("wait 63");
@@ -138,7 +136,7 @@ public class PuzzleTests : SceneTest
         Assert.Contains("Phase Failed!", Log);
         Assert.Equal(simon.failureColor, Emission("SimonTower1"));
         Run("wait 240");
-        Assert.Equal(2, Count(Log, "Phase 1 Sequence Played. Awaiting Input."));
+        Assert.Equal(2, Count("Phase 1 Sequence Played. Awaiting Input."));
 
         Run("place Player 16 0 6 0", "key E", "place Player 17.5 0 6 0", "key E");
         Assert.Contains("Phase 1 Complete!", Log);
@@ -160,7 +158,7 @@ public class PuzzleTests : SceneTest
         Assert.Equal(SimonPuzzleController.State.Completed, simon.CurrentState);
         Assert.Equal(1, Solved());
         Run("place Player 14 0 3.5 0", "key F");
-        Assert.Equal(1, Count(Log, "Simon Puzzle Started"));
+        Assert.Equal(1, Count("Simon Puzzle Started"));
     }
 
     [Fact]
@@ -168,13 +166,13 @@ public class PuzzleTests : SceneTest
     {
         School();
         Run("send Keypad RegisterInput 3", "send Keypad RegisterInput 1", "send Keypad RegisterInput 5");
-        Assert.Equal(1, Count(Log, "Puzzle Reset"));
+        Assert.Equal(1, Count("Puzzle Reset"));
         Run("send Keypad RegisterInput 3", "send Keypad RegisterInput 1", "send Keypad RegisterInput 2");
         Assert.Contains("Puzzle Keypad Solved!", Log);
         Assert.True(Get<OrderPuzzle>("Keypad").IsCompleted);
         Run("send Keypad RegisterInput 7");
-        Assert.Equal(1, Count(Log, "Puzzle Reset"));
-        Assert.Equal(1, Count(Log, "Solved!"));
+        Assert.Equal(1, Count("Puzzle Reset"));
+        Assert.Equal(1, Count("Solved!"));
     }
 
     [Fact]

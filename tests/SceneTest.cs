@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -34,6 +35,7 @@ public abstract class SceneTest : IDisposable
 
     protected string Log => log.ToString();
     protected void ClearLog() => log.GetStringBuilder().Clear();
+    protected int Count(string text) => Regex.Matches(Log, Regex.Escape(text)).Count;
 
     protected static void Run(params string[] lines)
     {
