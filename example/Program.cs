@@ -128,7 +128,6 @@ public static class Commands
                 if (m.ReturnType != typeof(void)) Console.WriteLine(Describe(result));
             }
             catch (TargetInvocationException e) { Console.WriteLine($"Exception: {e.InnerException.GetType().Name}: {e.InnerException.Message}"); }
-            if (target is GameObject) break;
         }
         if (!found) Console.WriteLine($"no method {method} on {go.name}");
     }
