@@ -135,7 +135,8 @@ public static class Commands
     static object Parse(string text, Type type)
     {
         if (type.IsEnum) return Enum.Parse(type, text, true);
-        return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        try { return Convert.ChangeType(text, type, CultureInfo.InvariantCulture); }
+        catch (Exception e) when (e is FormatException or InvalidCastException or OverflowException) { throw new ArgumentException($"not a {type.Name}: {text}"); }
     }
 
     static string Describe(object value) => value switch

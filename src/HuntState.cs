@@ -48,6 +48,7 @@ public class HuntState : EnemyState
             enemyAI.UpdateLastKnownPosition(enemyAI.Player.position);
             
             // Ir directamente hacia el jugador
+            enemyAI.SetSpeed(enemyAI.chaseSpeed);
             agent.SetDestination(enemyAI.Player.position);
             
             isChasing = true;

@@ -83,24 +83,29 @@ public class EnemyTests : SceneTest
         var ai = Get<EnemyAI>("Enemy");
         var enemy = ai.transform;
         var ahead = enemy.forward;
-        Place("Player", enemy.position + ahead * 6);
-        Run("wait 8");
-        Assert.IsType<HuntState>(ai.GetCurrentState());
+        // Seen a second time while it stands at the last known position, it chases at full speed again.
+        for (int sighting = 0; sighting < 2; sighting++)
+        {
+            Place("Player", enemy.position + ahead * 6);
+            Run("wait 8");
+            Assert.IsType<HuntState>(ai.GetCurrentState());
+            Assert.Equal(ai.chaseSpeed, ai.Agent.speed);
 
-        // Out of range ahead; once sight is lost, away behind the enemy.
-        var last = enemy.position + ahead * 20;
-        Place("Player", last);
-        Run("wait 8");
-        Assert.Contains("Jugador Perdido", Log);
-        Place("Player", enemy.position - ahead * 4);
-        Assert.Equal(last, ai.LastKnownPlayerPosition);
+            // Out of range ahead; once sight is lost, away behind the enemy.
+            var last = enemy.position + ahead * 20;
+            Place("Player", last);
+            Run("wait 8");
+            Assert.Contains("Jugador Perdido", Log);
+            Place("Player", enemy.position - ahead * 4);
+            Assert.Equal(last, ai.LastKnownPlayerPosition);
 
-        int frames = 0;
-        while (enemy.position != last && frames++ < 600) Run("wait 1");
-        Assert.Equal(last, enemy.position);
-        Assert.Equal(last, ai.Agent.destination);
-        Run("wait 2");
-        Assert.Equal(ai.investigateSpeed, ai.Agent.speed);
+            int frames = 0;
+            while (enemy.position != last && frames++ < 600) Run("wait 1");
+            Assert.Equal(last, enemy.position);
+            Assert.Equal(last, ai.Agent.destination);
+            Run("wait 2");
+            Assert.Equal(ai.investigateSpeed, ai.Agent.speed);
+        }
         Run($"wait {(int)(ai.losePlayerTime * 60) - 10}");
         Assert.IsType<HuntState>(ai.GetCurrentState());
         Run("wait 15");

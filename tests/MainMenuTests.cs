@@ -132,6 +132,7 @@ public class MainMenuTests : SceneTest
         Assert.Null(Find("NewGameMenu"));
 
         Run("click NewGame", "wait 110");
+        Assert.Equal(new Vector3(-1, 1, 1), display.transform.localScale);
         var character = Get<Renderer>("Character");
         var webcam = (WebCamTexture)display.texture;
         Run("click Capture");

@@ -239,8 +239,7 @@ namespace Jam2026.Core.UI
 
 				// Reset Zoom back to 1.0
 				_currentWebcamScale = 1f;
-				// Vector3.one drops the mirror flip; it comes back only when the wheel next zooms.
-				_webcamDisplay.rectTransform.localScale = Vector3.one;
+				_webcamDisplay.rectTransform.localScale = new Vector3(-1f, 1f, 1f);
 
 				ServiceLocator.Get<FacePhotoService>()?.StopCamera();
 
