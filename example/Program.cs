@@ -20,6 +20,7 @@ public static class Program
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Scenes.Register();
         Host.Load(args.Length > 0 ? args[0] : "MainMenu");
+        Host.Step();
         string line;
         while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
             if (!Commands.Run(line)) break;
