@@ -123,7 +123,8 @@ public class MainMenuTests : SceneTest
         Run("scroll 10");
         Assert.Equal(new Vector3(-3, 3, 3), display.transform.localScale);
 
-        Run("click NewGameBack", "wait 54");
+        // A second Back while the camera returns waits for it.
+        Run("click NewGameBack", "wait 54", "click NewGameBack");
         Assert.InRange(camera.transform.position.z, -11.9f, -9.6f);
         Assert.Null(Find("MainMenu"));
         Run("wait 60");
@@ -189,12 +190,27 @@ public class MainMenuTests : SceneTest
         Assert.False(music.loop);
         Assert.Equal("", Log);
 
+        // Asked for while a stop fades out, the same track and then another one play on.
+        audio.StopMusic();
+        Run("wait 30");
+        audio.PlayMusic(b);
+        Run("wait 61");
+        Assert.True(music.isPlaying);
+        Assert.Equal(1f, music.volume);
+        audio.StopMusic();
+        Run("wait 10");
+        audio.PlayMusic(a);
+        Run("wait 61");
+        Assert.Same(a, music.clip);
+        Assert.True(music.isPlaying);
+        Assert.Equal(1f, music.volume);
+
         audio.StopMusic();
         Run("wait 30");
         Assert.True(music.isPlaying);
         Run("wait 31");
         Assert.False(music.isPlaying);
-        Assert.Contains("[Audio] Music_Source: Stop B volume 0.00", Log);
+        Assert.Contains("[Audio] Music_Source: Stop A volume 0.00", Log);
 
         var mixer = Field<AudioMixer>(audio, "_audioMixer");
         audio.SetMusicVolume(1);

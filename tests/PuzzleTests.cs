@@ -16,7 +16,7 @@ public class PuzzleTests : SceneTest
         Run($"place Player {pieceX} 0 3 0", "key F", $"place Player {slotX} 0 7 0", "key F");
 
     static bool Outlined(string name) => Get<Renderer>(name).sharedMaterials.Any(m => m.shader.name.EndsWith("Outline"));
-    static Color Emission(string tower) => Get<Renderer>(tower).sharedMaterials.Last().GetColor("_EmissionColor");
+    static Color Emission(string tower) => Get<Renderer>(tower).sharedMaterials.First().GetColor("_EmissionColor");
     static int Solved() => Field<int>(GameManager.Instance, "winCondition");
 
     void School()

@@ -55,8 +55,8 @@ namespace PuzzleSystem
 
                 PuzzleSlot slot = slots[i];
 
-                // Wrong slot found (empty or incorrect item)
-                if (slot != null && (!slot.IsOccupied() || slot.currentPiece.pieceID != correctSequence[i]))
+                // Wrong slot found (missing, empty or incorrect item)
+                if (slot == null || !slot.IsOccupied() || slot.currentPiece.pieceID != correctSequence[i])
                 {
                     isComplete = false;
                     break;

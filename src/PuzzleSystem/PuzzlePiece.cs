@@ -137,22 +137,23 @@ namespace PuzzleSystem
 
  
             isOutlineActive = active;
-            List<Material> newMaterials = new List<Material>(meshRenderer.materials);
+            // Shared materials, so reading the list makes no copy of the outline material.
+            List<Material> newMaterials = new List<Material>(meshRenderer.sharedMaterials);
 
             if (active)
             {
                 if (!newMaterials.Contains(outlineMaterial))
                 {
-                    // Placed at index 0, so the outline renders in the first submesh slot.
-                    newMaterials.Insert(0, outlineMaterial);
+                    // Added last, so each submesh keeps its own material and the outline draws
+                    // as an extra pass.
+                    newMaterials.Add(outlineMaterial);
                 }
             }
             else
             {
-                // Removal matches by shader name or material name, because renderer.materials
-                // returns instanced copies that do not equal the original reference.
-                newMaterials.RemoveAll(m => m.shader.name == outlineMaterial.shader.name || 
-                                            m.name.Contains(outlineMaterial.name));
+                // Removal matches by material name, which also finds an instanced copy; the shader
+                // is not compared, as the piece's own materials may use the same one.
+                newMaterials.RemoveAll(m => m.name.Contains(outlineMaterial.name));
             }
 
             meshRenderer.materials = newMaterials.ToArray();

@@ -69,6 +69,8 @@ public static class LeanTween
 
     public static void cancel(GameObject gameObject) => tweens.RemoveAll(d => d.target == gameObject);
 
+    public static bool isTweening(GameObject gameObject) => tweens.Exists(d => d.target == gameObject);
+
     public static LTDescr value(GameObject gameObject, float from, float to, float time) => Add(gameObject, from, to, time, null);
 
     public static LTDescr moveZ(GameObject gameObject, float to, float time)

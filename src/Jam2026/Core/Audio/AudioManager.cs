@@ -55,12 +55,19 @@ namespace Jam2026.Core.Audio
         public void PlayMusic(AudioClip clip, float fadeDuration = 1.0f, bool loop = true)
         {
             if (clip == null) return;
+
+            // A request replaces any fade still running, so an earlier stop or switch cannot end
+            // or fight the track asked for now.
+            LeanTween.cancel(gameObject);
             
-            // Asking for the clip already playing only updates the loop flag, so the track does
-            // not restart.
+            // Asking for the clip already playing only updates the loop flag and brings the volume
+            // back up, so the track does not restart.
             if (_musicSource.clip == clip && _musicSource.isPlaying)
             {
                 _musicSource.loop = loop;
+                LeanTween.value(gameObject, _musicSource.volume, 1f, fadeDuration).setEase(LeanTweenType.easeInQuad).setOnUpdate((float v) => {
+                    _musicSource.volume = v;
+                });
                 return;
             }
 
@@ -98,10 +105,12 @@ namespace Jam2026.Core.Audio
         }
         
         /// <summary>
-        /// Fades from the current volume, and the source stops only when the fade ends.
+        /// Fades from the current volume, and the source stops only when the fade ends; a running
+        /// fade or switch is dropped first.
         /// </summary>
         public void StopMusic(float fadeDuration = 1.0f)
         {
+            LeanTween.cancel(gameObject);
             LeanTween.value(gameObject, _musicSource.volume, 0f, fadeDuration).setEase(LeanTweenType.easeOutQuad).setOnUpdate((float v) => {
                 _musicSource.volume = v;
             }).setOnComplete(() => {

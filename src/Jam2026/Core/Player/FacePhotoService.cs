@@ -23,6 +23,7 @@ namespace Jam2026.Core.Player
         private void OnDestroy()
         {
             ServiceLocator.Unregister<FacePhotoService>(this);
+            StopCamera();
         }
 
         /// <summary>
@@ -99,6 +100,8 @@ namespace Jam2026.Core.Player
                 }
             }
 
+            // The last capture is replaced, so its texture is released.
+            if (_capturedFace != null) Destroy(_capturedFace);
             _capturedFace = new Texture2D(_targetResolution, _targetResolution, TextureFormat.RGBA32, false);
             _capturedFace.filterMode = FilterMode.Point; // 8-bit look
             _capturedFace.SetPixels(scaledPixels);

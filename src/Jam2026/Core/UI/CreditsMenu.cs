@@ -59,6 +59,8 @@ namespace Jam2026.Core.UI
 				_cts.Dispose();
 				_cts = null;
 			}
+			// The end shake loops for ever, so it stops with the menu.
+			LeanTween.cancel(_endImage);
 
 			base.Hide();
 		}

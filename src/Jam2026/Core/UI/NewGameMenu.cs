@@ -261,9 +261,10 @@ namespace Jam2026.Core.UI
 							 MenuService?.Back();
 						 });
 			}
-			else
+			else if (!LeanTween.isTweening(_mainCamera.gameObject))
 			{
-				// Not zoomed in: return to the previous menu right away
+				// Not zoomed in and the camera at rest: return to the previous menu right away.
+				// During the pullback its complete callback goes back, so a second press waits.
 				MenuService?.Back();
 			}
 		}

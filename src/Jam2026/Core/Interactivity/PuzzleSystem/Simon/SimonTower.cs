@@ -89,24 +89,24 @@ namespace Jam2026.Core.Interactivity.PuzzleSystem.Simon
             if (active == isOutlineActive) return;
             isOutlineActive = active;
             
-            // Clonar array de materiales actuales
-            var currentMats = new List<Material>(meshRenderer.materials);
+            // Clonar array de materiales actuales (compartidos, para no copiar el outline)
+            var currentMats = new List<Material>(meshRenderer.sharedMaterials);
             
             if (active)
             {
-                // AÑADIR outline AL PRINCIPIO de la lista de materiales
+                // AÑADIR outline AL FINAL de la lista de materiales
                 if (!currentMats.Contains(outlineMaterial))
                 {
-                    // Inserted at slot 0, which shifts the other materials by one while the
-                    // outline is shown.
-                    currentMats.Insert(0, outlineMaterial);
+                    // Added last, so each submesh keeps its own material while the outline is
+                    // shown.
+                    currentMats.Add(outlineMaterial);
                 }
             }
             else
             {
-                // Remover outline (quitar de la lista)
-                currentMats.RemoveAll(m => m.shader.name == outlineMaterial.shader.name || 
-                                          m.name.Contains(outlineMaterial.name));
+                // Remover outline (quitar de la lista) por nombre y no por shader: los
+                // materiales propios de la torre pueden usar el mismo.
+                currentMats.RemoveAll(m => m.name.Contains(outlineMaterial.name));
             }
             
             // Aplicar cambio
