@@ -98,9 +98,9 @@ public class SearchArea : MonoBehaviour
     private void CheckAndUpdateArea()
     {
         // Calcular distancia horizontal (ignorar Y)
-        Vector3 enemyPos2D = new Vector3(areaCenter.x, 0, areaCenter.z);
+        Vector3 center2D = new Vector3(areaCenter.x, 0, areaCenter.z);
         Vector3 playerPos2D = new Vector3(player.position.x, 0, player.position.z);
-        float horizontalDistance = Vector3.Distance(enemyPos2D, playerPos2D);
+        float horizontalDistance = Vector3.Distance(center2D, playerPos2D);
 
         // Calcular distancia vertical
         float verticalDistance = Mathf.Abs(areaCenter.y - player.position.y);
