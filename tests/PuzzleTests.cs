@@ -17,7 +17,7 @@ public class PuzzleTests : SceneTest
 
     static bool Outlined(string name) => Get<Renderer>(name).sharedMaterials.Any(m => m.shader.name.EndsWith("Outline"));
     static Color Emission(string tower) => Get<Renderer>(tower).sharedMaterials.First().GetColor("_EmissionColor");
-    static int Solved() => Field<int>(GameManager.Instance, "winCondition");
+    static int Solved() => Field<int>(GameManager.Instance, "solvedPuzzles");
 
     void School()
     {

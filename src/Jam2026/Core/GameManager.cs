@@ -15,7 +15,7 @@ namespace Jam2026.Core
         public GameObject enemy;
 
 
-        private int winCondition = 0;
+        private int solvedPuzzles = 0;
 
         private void Awake()
         {
@@ -32,9 +32,9 @@ namespace Jam2026.Core
         public void OnPuzzleSolved()
         {
             // Every call counts, so a puzzle reporting twice counts twice toward the goal of 2.
-            winCondition++;
+            solvedPuzzles++;
             
-            if (winCondition >= 2)
+            if (solvedPuzzles >= 2)
             {
                 Win();
                 // Reaching 2 shows the win menu and then deactivates the enemy.
