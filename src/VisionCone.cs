@@ -71,7 +71,7 @@ public class VisionCone : MonoBehaviour
     /// <summary>
     /// Holds the earliest Time.time at which the next status log may print.
     /// </summary>
-    private float _debugLogTimer; // Throttling de logs
+    private float nextDebugLogTime; // Throttling de logs
 
     public bool CanSeePlayer => canSeePlayer;
 
@@ -100,11 +100,11 @@ public class VisionCone : MonoBehaviour
     /// <summary>
     /// Allows at most about one status log per second, together with SetNextLogTime.
     /// </summary>
-    private bool ShouldLogDebug => showDebug && Time.time > _debugLogTimer;
+    private bool ShouldLogDebug => showDebug && Time.time > nextDebugLogTime;
 
     private void SetNextLogTime()
     {
-        _debugLogTimer = Time.time + 1.0f;
+        nextDebugLogTime = Time.time + 1.0f;
     }
 
     private void Update()
