@@ -177,12 +177,10 @@ namespace Jam2026.Core.UI
         {
             if (_timerText == null) return;
 
-            float timeToDisplay = _currentTime;
-
-            int minutes = Mathf.FloorToInt(timeToDisplay / 60);
-            int seconds = Mathf.FloorToInt(timeToDisplay % 60);
+            int minutes = Mathf.FloorToInt(_currentTime / 60);
+            int seconds = Mathf.FloorToInt(_currentTime % 60);
             // Displays hundredths, not milliseconds: 75.456 s shows 01:15:45.
-            int milliseconds = Mathf.FloorToInt((timeToDisplay * 100) % 100);
+            int milliseconds = Mathf.FloorToInt((_currentTime * 100) % 100);
 
             _timerText.text = string.Format("{0:00}:{1:00}:{2:00}", minutes, seconds, milliseconds);
         }
