@@ -10,7 +10,7 @@ public class HuntState : EnemyState
     private VisionCone visionCone;
 
     /// <summary>
-    /// Written but never read in the code shown.
+    /// Written but never read.
     /// </summary>
     private bool isChasing;
     /// <summary>

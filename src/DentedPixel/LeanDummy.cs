@@ -1,7 +1,7 @@
 namespace DentedPixel
 {
     /// <summary>
-    /// Empty type with no members; nothing in the files shown references it.
+    /// Empty type with no members; nothing references it.
     /// </summary>
     public class LeanDummy
     {
